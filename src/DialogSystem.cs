@@ -192,3 +192,9 @@ public class DialogSystem : MonoBehaviour
         }
     }
 }
+
+public enum CharacterSide
+{
+    Left,
+    Right
+}

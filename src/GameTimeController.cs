@@ -92,3 +92,11 @@ public class GameTimeController : MonoBehaviour
         }
     }
 }
+
+public enum DayPhase
+{
+    Morning,
+    Afternoon,
+    Evening,
+    Night
+}

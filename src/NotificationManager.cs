@@ -51,7 +51,7 @@ public class NotificationManager : MonoBehaviour
         }
     }
 
-    public void ShowNotification(string message, bool isUrgent = false)
+    public void ShowNotification(string message, bool isError = false)
     {
         if (notificationText == null || canvasGroup == null)
         {

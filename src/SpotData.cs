@@ -36,3 +36,11 @@ public class SpotData : ScriptableObject
     public float rewardStamina;
     public float rewardConsistency;
 }
+
+public enum SpotEventType
+{
+    SpawnObject,
+    StartMiniGame,
+    StartDialog,
+    CustomEvent
+}

@@ -279,4 +279,11 @@ namespace DiabetesGame
             }
         }
     }
+
+    public enum FlashcardCategory
+    {
+        GEJALA,
+        PENGOBATAN,
+        PENCEGAHAN
+    }
 }

@@ -30,4 +30,22 @@ namespace Telrotor.Badges
         public int RewardXP;
         [TextArea] public string EducationalMeaning; // Educational explanation
     }
+
+    public enum BadgeTier
+    {
+        Beginner,
+        Intermediate,
+        Advanced
+    }
+
+    public enum TriggerType
+    {
+        MiniGameSuccess,
+        QuizStreak,
+        ActivityMetrics,
+        DecisionOutcomes,
+        FoodChoice,
+        EmergencyScenario,
+        VitalsStabilization
+    }
 }

@@ -70,7 +70,7 @@ namespace Telrotor.Badges.UI
         {
             if (closeOnAnyClick && currentTooltip != null)
             {
-                Input.GetMouseButtonDown(0);
+                if (Input.GetMouseButtonDown(0)) HideTooltip();
             }
         }
     }

@@ -20,4 +20,10 @@ namespace Telrotor.MiniGames.DMClassification
         [TextArea(2, 4)]
         public string educationalNote;
     }
+
+    public enum DMCategory
+    {
+        Gejala,
+        FaktorRisiko
+    }
 }

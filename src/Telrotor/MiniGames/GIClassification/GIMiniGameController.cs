@@ -48,6 +48,7 @@ namespace Telrotor.MiniGames.GIClassification
             {
                 submitButton.onClick.AddListener(ValidateAnswers);
             }
+            if (feedbackNextButton != null) feedbackNextButton.onClick.AddListener(OnFeedbackNextClicked);
         }
 
         public void InitializeGame()

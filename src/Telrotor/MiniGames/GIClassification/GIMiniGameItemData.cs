@@ -19,4 +19,10 @@ namespace Telrotor.MiniGames.GIClassification
         [TextArea(2, 4)]
         public string educationalNote;
     }
+
+    public enum GICategory
+    {
+        LowGI,
+        HighGI
+    }
 }
