@@ -115,6 +115,7 @@ namespace DiabetesGame
             {
                 Debug.Log("[Debug] Resetting game save and restarting from Chapter 1");
                 DiabetesSaveManager.Instance.ResetGame();
+                DiabetesGameManager.Instance.LoadGameState();
                 DiabetesGameManager.Instance.StartChapter(1);
             }
         }

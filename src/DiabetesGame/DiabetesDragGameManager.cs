@@ -172,8 +172,8 @@ namespace DiabetesGame
                 DiabetesAudioManager.Instance.PlayClick();
             }
 
-            // Save data is reset first. StartChapter(1) then writes the chapter back through
-            // SaveGameState.
+            // Save data is reset first and loaded back, so StartChapter(1) saves the fresh state
+            // through SaveGameState.
             if (DiabetesSaveManager.Instance != null)
             {
                 DiabetesSaveManager.Instance.ResetGame();
@@ -181,6 +181,7 @@ namespace DiabetesGame
 
             if (DiabetesGameManager.Instance != null)
             {
+                DiabetesGameManager.Instance.LoadGameState();
                 DiabetesGameManager.Instance.StartChapter(1);
             }
         }
