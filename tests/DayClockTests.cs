@@ -28,7 +28,7 @@ public class DayClockTests : EngineTest
     }
 
     [Fact]
-    public void TheDayRunsThroughItsPhasesAndChangesTheVitals()
+    public void W14_TheDayRunsThroughItsPhasesAndChangesTheVitals()
     {
         Build();
         Host.Run(0.5f, 0.1f);

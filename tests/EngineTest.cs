@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +23,7 @@ public abstract class EngineTest : IDisposable
         Host.Reset();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Host.Reset();
         File.Delete(prefsFile);
@@ -35,6 +36,17 @@ public abstract class EngineTest : IDisposable
         if (parent != null) go.transform.SetParent(parent, false);
         return go;
     }
+
+    /// <summary>
+    /// Sets a field the Inspector would, private [SerializeField] ones included.
+    /// </summary>
+    protected static void Wire(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+
+    /// <summary>
+    /// An inactive holder for prefab templates: they get no lifecycle, their copies come out active.
+    /// </summary>
+    protected static Transform Prefabs() => Node("Prefabs", null, false).transform;
 
     protected static TextMeshProUGUI Text(string name, Transform parent) => Node(name, parent).AddComponent<TextMeshProUGUI>();
 
