@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Reflection;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityHost;
 using Xunit;
@@ -57,4 +59,39 @@ public abstract class EngineTest : IDisposable
         if (label != null) Text(name + "Label", button.transform).text = label;
         return button;
     }
+
+    /// <summary>
+    /// A button whose click is wired in the Inspector, so copies of a prefab call their own copy.
+    /// </summary>
+    protected static Button Wired(string name, Transform parent, UnityAction call)
+    {
+        Button button = Button(name, parent, name);
+        UnityEventTools.AddPersistentListener(button.onClick, call);
+        return button;
+    }
+
+    protected static MoneyManager Money()
+    {
+        GameObject go = Node("Money", null, false);
+        var money = go.AddComponent<MoneyManager>();
+        Wire(money, "saldoText", Text("Saldo", go.transform));
+        go.SetActive(true);
+        return money;
+    }
+
+    /// <summary>
+    /// The notification overlay; the returned text shows the latest notice.
+    /// </summary>
+    protected static TMP_Text Notices()
+    {
+        GameObject go = Node("Notices", null, false);
+        var notices = go.AddComponent<NotificationManager>();
+        Wire(notices, "canvasGroup", go.AddComponent<CanvasGroup>());
+        TMP_Text text = Text("Notice", go.transform);
+        Wire(notices, "notificationText", text);
+        go.SetActive(true);
+        return text;
+    }
+
+    protected static string Label(Transform parent, string child) => parent.Find(child).GetComponent<TMP_Text>().text;
 }

@@ -28,15 +28,6 @@ public class PlayerSystemsTests : EngineTest
         base.Dispose();
     }
 
-    private static MoneyManager Money()
-    {
-        GameObject go = Node("Money", null, false);
-        var money = go.AddComponent<MoneyManager>();
-        Wire(money, "saldoText", Text("Saldo", go.transform));
-        go.SetActive(true);
-        return money;
-    }
-
     private static string Saldo(MoneyManager money) => money.transform.Find("Saldo").GetComponent<TMP_Text>().text;
 
     private static QuizData Question(string text, int correct, params string[] options)
@@ -276,8 +267,6 @@ public class PlayerSystemsTests : EngineTest
         Host.Step(0.02f);
         return list.contentParent;
     }
-
-    private static string Label(Transform card, string child) => card.Find(child).GetComponent<TMP_Text>().text;
 
     [Fact]
     public void W16_FoodCardsPickCancelAndKeepSavedPicksWhenRebuilt()
