@@ -26,12 +26,13 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The mouse button counts as pressed from a host click until the end of the next frame.
+    /// A host click presses and releases the button between frames: the next frame sees the press,
+    /// and no frame sees the button held.
     /// </summary>
     public static class Input
     {
         public static bool GetMouseButtonDown(int button) => button == 0 && Engine.mousePressed;
-        public static bool GetMouseButton(int button) => button == 0 && Engine.mousePressed;
+        public static bool GetMouseButton(int button) => false;
     }
 
     public static class Application
