@@ -3,7 +3,6 @@
 // UnityEditor.Events.UnityEventTools stands in for wiring a UnityEvent in the Inspector.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -47,8 +46,6 @@ namespace UnityHost
         /// Each Debug line as "Log: …", "Warning: …" or "Error: …".
         /// </summary>
         public static IReadOnlyList<string> Logs => Engine.logs;
-
-        public static TextWriter LogWriter { get => Engine.logWriter; set => Engine.logWriter = value; }
 
         /// <summary>
         /// What a scene holds: build runs when the scene is loaded, and the objects it makes join it.
@@ -156,8 +153,6 @@ namespace UnityEditor.Events
     public static class UnityEventTools
     {
         public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => unityEvent.persistent.Add((call, null));
-
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) => unityEvent.persistent.Add((call, null));
 
         public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument) =>
             unityEvent.persistent.Add((call, new object[] { argument }));

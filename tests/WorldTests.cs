@@ -65,7 +65,8 @@ public class WorldTests : EngineTest
         wall.AddComponent<BoxCollider>().size = new Vector3(0.5f, 2f, 0.5f);
         Host.Step(0.02f);
         Assert.False(animator.GetBool("isWalking"));
-        Assert.Equal(0f, Vector3.Dot(forward, npc.transform.forward), 3);
+        Vector3 turned = npc.transform.forward;
+        Assert.Equal(0f, forward.x * turned.x + forward.z * turned.z, 3);
         Assert.Equal(at, npc.transform.position);
 
         Host.Reset();

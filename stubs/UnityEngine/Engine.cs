@@ -36,7 +36,6 @@ namespace UnityEngine
         internal static bool mousePressed;
         internal static bool quitRequested;
         internal static readonly List<string> logs = new List<string>();
-        internal static TextWriter logWriter;
         internal static string prefsPath = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
 
         // ───────────── registry and lifecycle ─────────────
@@ -260,6 +259,9 @@ namespace UnityEngine
 
         internal static void StopAllCoroutines(MonoBehaviour owner) => coroutines.RemoveAll(co => co.owner == owner && Stop(co));
 
+        /// <summary>
+        /// Marks a coroutine finished, so whatever waits on it goes on; true, for use in RemoveAll.
+        /// </summary>
         private static bool Stop(Coroutine co)
         {
             co.done = true;
@@ -383,9 +385,7 @@ namespace UnityEngine
 
         internal static void Log(string kind, object message)
         {
-            string line = kind + ": " + message;
-            logs.Add(line);
-            logWriter?.WriteLine(line);
+            logs.Add(kind + ": " + message);
         }
 
         // ───────────── scenes ─────────────

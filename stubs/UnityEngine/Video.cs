@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Video: a player that keeps its clip's time. Prepare finishes on the next frame;
-// while playing, time follows scaled time, and the end raises loopPointReached.
+// while playing, time follows scaled time, and the end stops playback and raises loopPointReached.
 namespace UnityEngine.Video
 {
     /// <summary>
@@ -18,7 +18,6 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
 
         public VideoClip clip;
-        public bool isLooping;
         private bool preparing;
 
         public bool isPrepared { get; private set; }
@@ -53,12 +52,8 @@ namespace UnityEngine.Video
             if (!isPlaying || !isPrepared) return;
             time += Time.deltaTime;
             if (time < length) return;
-            if (isLooping) time -= length;
-            else
-            {
-                time = length;
-                isPlaying = false;
-            }
+            time = length;
+            isPlaying = false;
             loopPointReached?.Invoke(this);
         }
     }
