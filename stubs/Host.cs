@@ -71,6 +71,13 @@ namespace UnityHost
         }
 
         /// <summary>
+        /// Presses the left mouse button and holds it down across frames until ReleaseMouse.
+        /// </summary>
+        public static void HoldMouse() => Engine.mousePressed = Engine.mouseHeld = true;
+
+        public static void ReleaseMouse() => Engine.mouseHeld = false;
+
+        /// <summary>
         /// Drags item onto target: begin drag, one drag of the distance between them, a drop on the
         /// target or its nearest parent that takes drops, then end drag with the pointer over the target.
         /// </summary>

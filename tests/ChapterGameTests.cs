@@ -412,6 +412,7 @@ public class ChapterGameTests : EngineTest
         Assert.Equal(new[] { 2205, 6615, 11025, 13230 }, tones.Select(t => t.samples).ToArray());
 
         Node("Second").AddComponent<DiabetesAudioManager>();
+        Host.RegisterScene("Next", () => { });
         SceneManager.LoadScene("Next");
         Host.Step(0.02f);
         Assert.Same(audio, DiabetesAudioManager.Instance);

@@ -71,7 +71,7 @@ public class HelperTests : EngineTest
     }
 
     [Fact]
-    public void W23_TheSwipeMenuStepsBetweenChildrenAndGrowsTheFocusedOne()
+    public void W23_TheSwipeMenuStepsAndSnapsBetweenChildrenAndGrowsTheFocusedOne()
     {
         GameObject go = Node("Menu", null, false);
         var menu = go.AddComponent<SwipeMenu>();
@@ -96,6 +96,17 @@ public class HelperTests : EngineTest
         Host.Run(2f);
         Assert.Equal(1.2f, items[3].localScale.x, 2);
         Assert.Equal(1f, bar.value, 2);
+
+        // A swipe: while the mouse is held, dragging the scroll view moves the bar between two cards.
+        Host.HoldMouse();
+        bar.value = 0.45f;
+        Host.Run(1f);
+        Assert.Equal(0.45f, bar.value, 3);
+        Host.ReleaseMouse();
+        Host.Run(2f);
+        Assert.Equal(1f / 3f, bar.value, 2);
+        Assert.Equal(1.2f, items[1].localScale.x, 2);
+        Assert.All(items.Where((t, i) => i != 1), t => Assert.Equal(0.8f, t.localScale.x, 2));
     }
 
     [Fact]

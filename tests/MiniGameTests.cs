@@ -53,7 +53,7 @@ public class MiniGameTests : EngineTest
         game.feedbackPopup = Node("Feedback", board.transform, false);
         game.feedbackItemNameText = Text("FeedbackName", game.feedbackPopup.transform);
         game.feedbackNoteText = Text("FeedbackNote", game.feedbackPopup.transform);
-        game.feedbackNextButton = Button("FeedbackNext", game.feedbackPopup.transform, "Lanjut");
+        game.feedbackNextButton = Wired("FeedbackNext", game.feedbackPopup.transform, game.OnFeedbackNextClicked);
         game.OnGameComplete.AddListener(() => completions++);
         board.SetActive(true);
         Host.Step(0.02f);
@@ -78,6 +78,7 @@ public class MiniGameTests : EngineTest
         Assert.Contains("indeks glikemik " + (first == "Oat" ? "Rendah" : "Tinggi"), game.feedbackNoteText.text);
         Host.Click(game.feedbackNextButton.gameObject);
         Assert.NotEqual(first, game.feedbackItemNameText.text);
+        Assert.True(game.feedbackPopup.activeSelf);
         Host.Click(game.feedbackNextButton.gameObject);
         Assert.False(game.feedbackPopup.activeSelf);
 

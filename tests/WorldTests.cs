@@ -15,11 +15,12 @@ using Xunit;
 /// </summary>
 public class WorldTests : EngineTest
 {
-    private static NPCRandomWanderer Npc(Vector3 at, out Animator animator)
+    private static NPCRandomWanderer Npc(Vector3 at, out Animator animator, Vector3? center = null)
     {
         GameObject go = Node("NPC", null, false);
         go.transform.position = at;
         var npc = go.AddComponent<NPCRandomWanderer>();
+        (npc.useSpawnPointAsCenter, npc.customCenterPoint) = (center == null, center ?? Vector3.zero);
         npc.animator = animator = go.AddComponent<Animator>();
         (npc.minWanderTime, npc.maxWanderTime, npc.minIdleTime, npc.maxIdleTime, npc.wanderRadius) = (1f, 2f, 0.5f, 1f, 4f);
         npc.restrictedAreaLayer = 1 << 8;
@@ -55,34 +56,47 @@ public class WorldTests : EngineTest
         Assert.True(farthest < npc.wanderRadius + 1f);
     }
 
-    [Fact]
-    public void W15_TheNpcTurnsAwayFromAWallAndBackOutOfARestrictedArea()
+    /// <summary>
+    /// A box collider at a point; a restricted zone is a trigger on the NPC's restricted layer (8).
+    /// </summary>
+    private static GameObject Box(Vector3 at, float size, bool restricted)
     {
-        NPCRandomWanderer npc = Npc(Vector3.zero, out Animator animator);
-        Vector3 forward = npc.transform.forward, at = npc.transform.position;
-        GameObject wall = Node("Wall");
-        wall.transform.position = at + forward * 1.2f + Vector3.up * 0.5f;
-        wall.AddComponent<BoxCollider>().size = new Vector3(0.5f, 2f, 0.5f);
-        Host.Step(0.02f);
-        Assert.False(animator.GetBool("isWalking"));
-        Vector3 turned = npc.transform.forward;
-        Assert.Equal(0f, forward.x * turned.x + forward.z * turned.z, 3);
-        Assert.Equal(at, npc.transform.position);
+        GameObject go = Node(restricted ? "Restricted" : "Wall");
+        go.layer = restricted ? 8 : 0;
+        go.transform.position = at;
+        var box = go.AddComponent<BoxCollider>();
+        (box.size, box.isTrigger) = (new Vector3(size, 2f, size), restricted);
+        return go;
+    }
 
+    [Fact]
+    public void W15_TheNpcTurnsAwayFromAWallOrARestrictedZoneAheadAndWalksOutOfAZoneItStandsIn()
+    {
+        foreach (bool restricted in new[] { false, true })
+        {
+            Host.Reset();
+            NPCRandomWanderer npc = Npc(Vector3.zero, out Animator animator);
+            Vector3 forward = npc.transform.forward, at = npc.transform.position;
+            Box(at + forward * 1.2f + Vector3.up * 0.5f, 0.5f, restricted);
+            Host.Step(0.02f);
+            Assert.False(animator.GetBool("isWalking"));
+            Vector3 turned = npc.transform.forward;
+            Assert.Equal(0f, forward.x * turned.x + forward.z * turned.z, 3);
+            Assert.Equal(at, npc.transform.position);
+        }
+
+        // Spawned inside a zone (x from -4.5 to -1.5), well within its radius around the origin.
         Host.Reset();
-        npc = Npc(new Vector3(-20f, 0f, 0f), out animator);
-        GameObject area = Node("Restricted");
-        area.layer = 8;
-        area.transform.position = new Vector3(-20f, 0.5f, 0f);
-        area.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 3f);
-        area.GetComponent<BoxCollider>().isTrigger = true;
-        Wire(npc, "centerPoint", Vector3.zero);
-        Wire(npc, "isWalking", true);
-        Wire(npc, "stateTimer", 5f);
-        Host.Run(1f);
-        Assert.True(npc.transform.forward.x > 0.9f);
-        Assert.True(npc.transform.position.x > -20f);
-        Assert.True(animator.GetBool("isWalking"));
+        Box(new Vector3(-3f, 0.5f, 0f), 3f, true);
+        NPCRandomWanderer inside = Npc(new Vector3(-3f, 0f, 0f), out Animator walker, Vector3.zero);
+        for (int frame = 0; frame < 100 && inside.transform.position.x < -1.5f; frame++)
+        {
+            Assert.True(walker.GetBool("isWalking"));
+            Host.Step(0.02f);
+        }
+        Assert.True(inside.transform.position.x >= -1.5f);
+        Assert.InRange(inside.transform.position.z, -1.5f, 1.5f);
+        Assert.True(inside.transform.forward.x > 0.9f);
     }
 
     private static DialogLine Line(CharacterSide side, string name, string text, AudioClip voice = null, AudioClip male = null, AudioClip female = null) =>
@@ -148,10 +162,10 @@ public class WorldTests : EngineTest
         Host.Click(next);
         Host.Run(1f);
         Assert.Equal(0, finished);
-        Host.Click(next);
-        Assert.Equal(1, finished);
         DialogSystem nextScene = null;
         Host.RegisterScene("Kelas", () => nextScene = Dialog("", Line(CharacterSide.Right, "Kamu", "Siap!", null, male, female)));
+        Host.Click(next);
+        Assert.Equal(1, finished);
         Host.Step(0.02f);
         Assert.Equal("Kelas", SceneManager.GetActiveScene().name);
         Assert.True(dialog == null);
@@ -212,6 +226,7 @@ public class WorldTests : EngineTest
         books.objectsToDisableWhileInBook.AddRange(new[] { player, hidden });
         books.pauseTimeWhileInBook = true;
         books.gameObject.SetActive(true);
+        Host.RegisterScene("Atlas", () => { });
         books.GoToBook("Atlas");
         Host.Run(0.1f);
         Assert.True(cam.activeSelf);

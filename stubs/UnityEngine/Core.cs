@@ -26,13 +26,13 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A host click presses and releases the button between frames: the next frame sees the press,
-    /// and no frame sees the button held.
+    /// The left button: a host click presses and releases it between frames, so the next frame sees the
+    /// press and none sees it held; the host's HoldMouse keeps it held until ReleaseMouse.
     /// </summary>
     public static class Input
     {
         public static bool GetMouseButtonDown(int button) => button == 0 && Engine.mousePressed;
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && Engine.mouseHeld;
     }
 
     public static class Application

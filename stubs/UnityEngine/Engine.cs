@@ -34,6 +34,7 @@ namespace UnityEngine
         internal static double time;
         internal static long frame;
         internal static bool mousePressed;
+        internal static bool mouseHeld;
         internal static bool quitRequested;
         internal static readonly List<string> logs = new List<string>();
         internal static string prefsPath = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
@@ -376,6 +377,7 @@ namespace UnityEngine
             Time.deltaTime = 0f;
             Time.timeScale = 1f;
             mousePressed = false;
+            mouseHeld = false;
             quitRequested = false;
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.None;
@@ -390,9 +392,18 @@ namespace UnityEngine
 
         // ───────────── scenes ─────────────
 
+        /// <summary>
+        /// A scene no builder holds is not in the build: an error is logged and nothing is loaded.
+        /// </summary>
         internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
+            if (!sceneBuilders.ContainsKey(name))
+            {
+                Log("Error", "Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+                op.isDone = true;
+                return op;
+            }
             sceneOps.Add((op, name, mode, null));
             return op;
         }

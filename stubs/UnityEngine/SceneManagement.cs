@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are named groups of root objects. Loads and unloads
 // finish on the next frame (see Engine.RunSceneOps); a loaded scene's objects come from the builder the
-// host registered under its name.
+// host registered under its name, and a name with no builder is not in the build: it logs an error.
 using System.Linq;
 
 namespace UnityEngine.SceneManagement

@@ -48,7 +48,6 @@ namespace Telrotor.MiniGames.GIClassification
             {
                 submitButton.onClick.AddListener(ValidateAnswers);
             }
-            if (feedbackNextButton != null) feedbackNextButton.onClick.AddListener(OnFeedbackNextClicked);
         }
 
         public void InitializeGame()
