@@ -41,9 +41,10 @@ public class BookSceneManager : MonoBehaviour
     private void Awake()
     {
         // A second copy, for example from reloading the origin scene, destroys itself so Instance
-        // keeps pointing at the first.
+        // keeps pointing at the first, which takes over its list of the reloaded scene's objects.
         if (Instance != null && Instance != this)
         {
+            Instance.objectsToDisableWhileInBook = objectsToDisableWhileInBook;
             Destroy(gameObject);
             return;
         }

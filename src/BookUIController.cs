@@ -137,11 +137,11 @@ public class BookUIController : MonoBehaviour, IDragHandler, IBeginDragHandler, 
         {
             // Drags take priority over the joystick. The 0.01 squared threshold is a magnitude of
             // 0.1. Full deflection at 60 fps gives about 0.83 units per frame.
-            ApplyMovement(_joystickInput * Time.deltaTime * 50f);
+            ApplyMovement(_joystickInput * Time.unscaledDeltaTime * 50f);
         }
 
         // Smooth Zoom interpolation
-        currentZoom = Mathf.MoveTowards(currentZoom, _targetZoom, Time.deltaTime * zoomSpeed);
+        currentZoom = Mathf.MoveTowards(currentZoom, _targetZoom, Time.unscaledDeltaTime * zoomSpeed);
         // currentZoom moves at zoomSpeed per second, so 5 covers 0 to 1 in 0.2 s.
         // SetValueWithoutNotify keeps OnZoomSliderChanged from overwriting _targetZoom.
         if (zoomSlider != null) zoomSlider.SetValueWithoutNotify(currentZoom);
@@ -154,7 +154,7 @@ public class BookUIController : MonoBehaviour, IDragHandler, IBeginDragHandler, 
         
         Vector3 targetPos = _initialCamPos + panOffset + zoomOffset;
         // The camera eases toward the target each frame instead of jumping there.
-        _camTransform.localPosition = Vector3.Lerp(_camTransform.localPosition, targetPos, Time.deltaTime * zoomSpeed);
+        _camTransform.localPosition = Vector3.Lerp(_camTransform.localPosition, targetPos, Time.unscaledDeltaTime * zoomSpeed);
     }
 
     private void ApplyMovement(Vector2 delta)

@@ -133,6 +133,7 @@ public class DialogSystem : MonoBehaviour
         }
         else
         {
+            voiceSource.Stop(); // The line plays silent, without the previous line's voice
             Debug.LogWarning("No voice clip selected for this line.");
         }
 

@@ -144,7 +144,7 @@ public class QuizUIController : MonoBehaviour
         if (feedbackPanel != null) feedbackPanel.SetActive(true);
         else if (feedbackText != null) feedbackText.gameObject.SetActive(true);
 
-        if (isCorrect)
+        if (feedbackText != null && isCorrect)
         {
             feedbackText.text =
             $"✔ Benar!\nKamu mendapatkan:\n" +
@@ -154,7 +154,7 @@ public class QuizUIController : MonoBehaviour
 
             feedbackText.color = correctColor;
         }
-        else
+        else if (feedbackText != null)
         {
             feedbackText.text =
             $"✖ Salah\nDampak:\n" +

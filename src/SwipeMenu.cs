@@ -40,7 +40,7 @@ public class SwipeMenu : MonoBehaviour
         // Snap points are rebuilt every frame from the current child count. With 5 children,
         // distance is 0.25 and the points are 0, 0.25, 0.5, 0.75 and 1.
         pos = new float[transform.childCount];
-        float distance = 1f / (pos.Length - 1f);
+        float distance = 1f / Mathf.Max(1f, pos.Length - 1f);
         for (int i = 0; i < pos.Length; i++)
         {
             pos[i] = distance * i;
@@ -69,6 +69,7 @@ public class SwipeMenu : MonoBehaviour
 
             if (scroll_pos < pos[i] + (distance / 2) && scroll_pos > pos[i] - (distance / 2))
             {
+                posisi = i; // next and prev step on from the item in focus, also after a drag
                 transform.GetChild(i).localScale = Vector2.Lerp(transform.GetChild(i).localScale, new Vector2(1.2f, 1.2f), 0.1f);
                 for (int j = 0; j < pos.Length; j++)
                 {

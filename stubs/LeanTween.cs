@@ -97,11 +97,17 @@ public static class LeanTween
     public static LTDescr rotate(GameObject gameObject, Vector3 to, float time) =>
         Add(gameObject, gameObject.transform.localEulerAngles, to, time, v => gameObject.transform.localEulerAngles = v);
 
+    /// <summary>
+    /// Drops the tweens on the object or its components; their completions never run.
+    /// </summary>
+    public static void cancel(GameObject gameObject) =>
+        tweens.RemoveAll(t => t.target == gameObject || t.target is Component c && c.gameObject == gameObject);
+
     internal static void Update(float deltaTime)
     {
         foreach (LTDescr tween in tweens.ToArray())
         {
-            if (!tween.Tick(deltaTime)) tweens.Remove(tween);
+            if (tweens.Contains(tween) && !tween.Tick(deltaTime)) tweens.Remove(tween);
         }
     }
 }

@@ -95,7 +95,9 @@ public class BadgeTests : EngineTest
         Assert.Equal(1, Progress("molecule"));
 
         Press("steps", 2);
-        Assert.Equal(1, Progress("steps"));
+        Assert.Equal(2, Progress("steps"));
+        Press("steps");
+        Assert.Equal(new[] { "molecule", "anyGame", "steps" }, unlocked);
         Press("plate", 3);
         Press("water");
         Assert.Equal(2, Progress("plate"));
@@ -103,7 +105,7 @@ public class BadgeTests : EngineTest
         Press("hyper");
         Assert.Equal(0, Progress("hypo"));
         Press("hypo");
-        Assert.Equal(new[] { "molecule", "anyGame", "plate", "hypo" }, unlocked);
+        Assert.Equal(new[] { "molecule", "anyGame", "steps", "plate", "hypo" }, unlocked);
     }
 
     [Fact]
@@ -196,7 +198,8 @@ public class BadgeTests : EngineTest
     [Fact]
     public void W3_UnlocksQueuePopupsThatTimeOutOrClose()
     {
-        BadgeManager manager = Manager(Badge("a", TriggerType.DecisionOutcomes, "", 1), Badge("b", TriggerType.DecisionOutcomes, "", 1));
+        BadgeManager manager = Manager(Badge("a", TriggerType.DecisionOutcomes, "", 1), Badge("b", TriggerType.DecisionOutcomes, "", 1),
+            Badge("c", TriggerType.EmergencyScenario, "Hypoglycemia", 1), Badge("d", TriggerType.EmergencyScenario, "Hyperglycemia", 1));
         GameObject template = Node("Popup", Prefabs());
         var popupUI = template.AddComponent<BadgePopupUI>();
         Wire(popupUI, "badgeNameText", Text("Name", template.transform));
@@ -227,6 +230,16 @@ public class BadgeTests : EngineTest
         Assert.Equal(1, host.transform.childCount);
         Host.Run(0.2f);
         Assert.Equal(0, host.transform.childCount);
+
+        // Turned off while a popup shows: an unlock meanwhile waits, and shows once it is back on.
+        Host.Run(0.2f);
+        GameEventManager.TriggerEmergencyScenario("Hypoglycemia", true);
+        Assert.Equal("Badge c", host.transform.GetChild(0).Find("Name").GetComponent<TMP_Text>().text);
+        host.SetActive(false);
+        GameEventManager.TriggerEmergencyScenario("Hyperglycemia", true);
+        host.SetActive(true);
+        Host.Step(0.02f);
+        Assert.Equal("Badge d", host.transform.GetChild(1).Find("Name").GetComponent<TMP_Text>().text);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DiabetesGame;
 using TMPro;
@@ -151,6 +152,23 @@ public class ChapterGameTests : EngineTest
         Host.Run(0.6f);
         Assert.Equal("stress_anim_1 stress_anim_2 stress_anim_3 ", events);
         Assert.Equal(new[] { "PanelDragGame" }, ShownPanels());
+
+        // A Next click during the fade-out ends nothing twice.
+        int ended = 0;
+        DiabetesDialogueManager.Instance.StartDialogue(new List<DialogueLine> { new DialogueLine { speaker = "Sistem", text = "Selesai." } }, () => ended++);
+        Talk(1);
+        Click("DialogueNextButton");
+        Host.Run(0.6f);
+        Assert.Equal(1, ended);
+
+        // A jump during chapter 1's fade-out: chapter 4's dialogue stays and chapter 1's completion never runs.
+        Game.StartChapter(1);
+        Talk(10);
+        Click("ToggleBtn");
+        Click("JumpBtn_Bab4");
+        Host.Run(0.6f);
+        Assert.True(scene["DialoguePanel"].activeSelf);
+        Assert.Equal(new[] { "PanelStress" }, ShownPanels());
     }
 
     [Fact]
@@ -291,6 +309,7 @@ public class ChapterGameTests : EngineTest
         }
         Assert.Equal(12, Game.GetFlashcardCount());
         Assert.Equal(new[] { "PanelReflection" }, ShownPanels());
+        Assert.False(scene["NextCardButton"].activeSelf);
     }
 
     [Fact]

@@ -107,6 +107,11 @@ public class HelperTests : EngineTest
         Assert.Equal(1f / 3f, bar.value, 2);
         Assert.Equal(1.2f, items[1].localScale.x, 2);
         Assert.All(items.Where((t, i) => i != 1), t => Assert.Equal(0.8f, t.localScale.x, 2));
+
+        // Next steps on from the card the swipe left in focus.
+        Host.Click(next.gameObject);
+        Host.Run(2f);
+        Assert.Equal(2f / 3f, bar.value, 2);
     }
 
     [Fact]
@@ -195,9 +200,13 @@ public class HelperTests : EngineTest
         Assert.False(c.activeSelf);
         Assert.Same(c, pool.retrieve());
         Assert.True(c.activeSelf);
+        Assert.Same(a, pool.retrieve());
 
         var fixedPool = new LeanPool();
-        fixedPool.init(new[] { Node("Only") }, false);
+        GameObject only = Node("Only");
+        fixedPool.init(new[] { only }, false);
         Assert.Null(fixedPool.retrieve());
+        fixedPool.giveup(only);
+        Assert.Same(only, fixedPool.retrieve());
     }
 }

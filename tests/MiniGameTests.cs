@@ -89,6 +89,8 @@ public class MiniGameTests : EngineTest
         Host.Click(game.submitButton.gameObject);
         Assert.Equal(25000 + 80000, money.GetSaldo());
         Assert.Equal($"Selesai! Mendapatkan Rp {80000:N0} (Penalti 2 kesalahan)", notice.text);
+        Host.Click(game.submitButton.gameObject);
+        Assert.Equal(25000 + 80000, money.GetSaldo());
         Assert.Equal(1, completions);
         Assert.Equal(new[] { "MoleculeMapper" }, successes);
     }

@@ -122,10 +122,11 @@ public class PlayerSystemsTests : EngineTest
     }
 
     [Fact]
-    public void W11_WithoutANextButtonTheQuizMovesOnAfterThreeAndAHalfSeconds()
+    public void W11_WithoutANextButtonOrFeedbackTextTheQuizMovesOnAfterThreeAndAHalfSeconds()
     {
         var vitals = Node("Player").AddComponent<PlayerVitals>();
         QuizUIController view = QuizView(vitals, false);
+        view.feedbackText = null;
         Host.Step(0.02f);
         QuizManager.Instance.StartQuizSequence(Sequence());
         QuizManager.Instance.StartQuizSequence(ScriptableObject.CreateInstance<QuizSequenceData>());

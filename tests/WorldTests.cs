@@ -226,17 +226,40 @@ public class WorldTests : EngineTest
         books.objectsToDisableWhileInBook.AddRange(new[] { player, hidden });
         books.pauseTimeWhileInBook = true;
         books.gameObject.SetActive(true);
-        Host.RegisterScene("Atlas", () => { });
+        GameObject bookCamera = null;
+        Host.RegisterScene("Atlas", () =>
+        {
+            var controls = Node("BookPanel").AddComponent<BookUIController>();
+            controls.book = Node("Book").AddComponent<MegaBookBuilder>();
+            bookCamera = Node("BookCamera");
+            controls.bookCamera = bookCamera.AddComponent<Camera>();
+        });
         books.GoToBook("Atlas");
         Host.Run(0.1f);
         Assert.True(cam.activeSelf);
         Assert.False(player.activeSelf);
         Assert.Equal(0f, Time.timeScale);
+        // The book's controls keep moving the camera while time is paused.
+        Host.Run(2f);
+        Assert.Equal(-1f, bookCamera.transform.localPosition.z, 2);
         books.ReturnFromBook();
         Host.Run(0.1f);
         Assert.True(player.activeSelf);
         Assert.False(hidden.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+
+        // A reload of the origin scene brings a new manager and player: the manager kept turns off the new player.
+        Host.RegisterScene("Town", () =>
+        {
+            var copy = Node("BookManager", null, false).AddComponent<BookSceneManager>();
+            copy.objectsToDisableWhileInBook.Add(Node("Player"));
+            copy.gameObject.SetActive(true);
+        });
+        SceneManager.LoadScene("Town");
+        Host.Step(0.02f);
+        books.GoToBook("Atlas");
+        Host.Run(0.1f);
+        Assert.False(Object.FindObjectsOfType<Transform>(true).Single(t => t.name == "Player").gameObject.activeSelf);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace DentedPixel {
@@ -84,7 +85,9 @@ namespace DentedPixel {
         /// </param>
         public void giveup(GameObject go) {
             go.SetActive(false); // Lets deactivate the game object when its ready for retrieval later
-            oldestItems.Enqueue(go);
+            if (oldestItems != null) { // Free again, so no longer among the oldest items in use
+                oldestItems = new Queue<GameObject>(oldestItems.Where(item => item != go));
+            }
         }
 
         /// <summary>

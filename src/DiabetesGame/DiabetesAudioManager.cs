@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace DiabetesGame
@@ -19,6 +20,8 @@ namespace DiabetesGame
 
         public AudioSource bgmSource;
         public AudioSource sfxSource;
+
+        private readonly Dictionary<float, AudioClip> synthClips = new Dictionary<float, AudioClip>();
 
         private void Awake()
         {
@@ -98,11 +101,17 @@ namespace DiabetesGame
         }
 
         /// <summary>
-        /// Builds a new mono clip on every call: 440 Hz for 0.05 s gives 2205 samples at 44100 Hz,
-        /// with peak amplitude 0.15.
+        /// Builds a mono clip once per pitch and reuses it: 440 Hz for 0.05 s gives 2205 samples at
+        /// 44100 Hz, with peak amplitude 0.15.
         /// </summary>
         private void PlaySynthTone(float frequency, float duration)
         {
+            if (synthClips.TryGetValue(frequency, out AudioClip cachedClip))
+            {
+                sfxSource.PlayOneShot(cachedClip);
+                return;
+            }
+
             int sampleRate = 44100;
             int samples = (int)(sampleRate * duration);
             float[] data = new float[samples];
@@ -121,6 +130,7 @@ namespace DiabetesGame
 
             AudioClip synthClip = AudioClip.Create("SynthTone", samples, 1, sampleRate, false);
             synthClip.SetData(data, 0);
+            synthClips[frequency] = synthClip;
             sfxSource.PlayOneShot(synthClip);
         }
     }

@@ -81,7 +81,8 @@ namespace DiabetesGame
 
             dialogueCanvasGroup.gameObject.SetActive(true);
             // Starting from 0 makes every dialogue fade in from fully hidden, even after an
-            // unfinished fade-out.
+            // unfinished fade-out, whose tween and completion are cancelled.
+            LeanTween.cancel(dialogueCanvasGroup.gameObject);
             dialogueCanvasGroup.alpha = 0;
             dialogueCanvasGroup.DOFade(1f, 0.5f);
 
@@ -169,6 +170,12 @@ namespace DiabetesGame
                     characterRight.sprite = rakaSprite;
                     speakerText.text = speaker;
                 }
+                else
+                {
+                    // A speaker without a portrait shows only the name.
+                    characterRight.gameObject.SetActive(false);
+                    speakerText.text = speaker;
+                }
 
                 characterRight.color = Color.white;
 
@@ -215,7 +222,7 @@ namespace DiabetesGame
                 // StopAllCoroutines also ends any other coroutine on this component.
                 isTyping = false;
             }
-            else
+            else if (currentLineIndex < currentDialogueList.Count) // Once ended, clicks during the fade-out do nothing
             {
                 currentLineIndex++;
                 DisplayLine();

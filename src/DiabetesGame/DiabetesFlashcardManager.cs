@@ -126,6 +126,7 @@ namespace DiabetesGame
             // Reached after Next on the last card, when the index equals Count.
             if (currentCardIndex >= flashcards.Count)
             {
+                nextCardButton.gameObject.SetActive(false); // No card left to move on to
                 EndFlashcards();
                 return;
             }

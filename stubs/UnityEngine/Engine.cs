@@ -300,6 +300,7 @@ namespace UnityEngine
         internal static void Step(float deltaTime)
         {
             frame++;
+            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             time += Time.deltaTime;
 
@@ -375,6 +376,7 @@ namespace UnityEngine
             time = 0;
             frame = 0;
             Time.deltaTime = 0f;
+            Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             mousePressed = false;
             mouseHeld = false;

@@ -14,6 +14,9 @@ namespace Telrotor.Badges.Testing
         [Tooltip("Link these public methods to UI Buttons in your Canvas to test the Badges!")]
         public string instructions = "Link to Button OnClick() events in the inspector.";
 
+        // Activity metrics are absolute step counts, so each click reports one step more.
+        private int testSteps = 0;
+
         public void TestMoleculeMapper()
         {
             Debug.Log("[Tester] Triggering Molecule Mapper Minigame Win!");
@@ -37,7 +40,7 @@ namespace Telrotor.Badges.Testing
         public void Test10KClub()
         {
             Debug.Log("[Tester] Adding 1 Step Progress (Click 3 times!)");
-            GameEventManager.TriggerActivityMetricsUpdated(1);
+            GameEventManager.TriggerActivityMetricsUpdated(++testSteps);
         }
 
         public void TestPlateArchitect()

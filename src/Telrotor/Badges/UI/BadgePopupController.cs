@@ -36,6 +36,15 @@ namespace Telrotor.Badges.UI
             BadgeManager.OnBadgeUnlocked -= QueuePopup;
         }
 
+        /// <summary>
+        /// Deactivation stops the display routine, so on reactivation the queue is drained anew.
+        /// </summary>
+        private void OnEnable()
+        {
+            isDisplaying = false;
+            if (popupQueue.Count > 0) StartCoroutine(DisplayPopupsRoutine());
+        }
+
         private void QueuePopup(BadgeDefinition badgeDef)
         {
             popupQueue.Enqueue(badgeDef);

@@ -39,6 +39,7 @@ namespace Telrotor.MiniGames.GIClassification
         /// keeps "not yet recorded" apart from a real count of zero.
         /// </summary>
         private int firstAttemptMistakeCount = -1; // -1 means not yet recorded
+        private bool isGameCompleted = false;
 
         private void Start()
         {
@@ -73,6 +74,8 @@ namespace Telrotor.MiniGames.GIClassification
 
         public void ValidateAnswers()
         {
+            if (isGameCompleted) return;
+
             // Check if all items are placed
             foreach (var item in spawnedItems)
             {
@@ -187,6 +190,7 @@ namespace Telrotor.MiniGames.GIClassification
         private void HandlePerfectScore()
         {
             Debug.Log("[GIMiniGame] PERFECT SCORE!");
+            isGameCompleted = true;
 
             int baseReward = 100000;
             int penaltyPerMistake = 10000;
