@@ -169,6 +169,11 @@ public class ChapterGameTests : EngineTest
         Host.Run(0.6f);
         Assert.True(scene["DialoguePanel"].activeSelf);
         Assert.Equal(new[] { "PanelStress" }, ShownPanels());
+
+        // A jump while a line types: only the new dialogue's line types out.
+        Click("JumpBtn_Bab1");
+        Host.Run(3f);
+        Assert.Equal(first, content.text);
     }
 
     [Fact]

@@ -78,6 +78,7 @@ namespace DiabetesGame
             currentDialogueList = lines;
             currentLineIndex = 0;
             onDialogueCompleteCallback = onComplete;
+            StopAllCoroutines(); // A line still typing from the old dialogue stops, so only the new one types
 
             dialogueCanvasGroup.gameObject.SetActive(true);
             // Starting from 0 makes every dialogue fade in from fully hidden, even after an
