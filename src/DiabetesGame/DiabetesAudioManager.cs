@@ -124,7 +124,7 @@ namespace DiabetesGame
                 // click.
                 if (i > samples - 1000)
                 {
-                    data[i] *= (float)(samples - i) / 1000f;
+                    data[i] *= (samples - i) / 1000f;
                 }
             }
 

@@ -238,7 +238,7 @@ namespace DiabetesGame
 
             // Chapters 1-8 map to 0-100%, each step about 14.3%. For example, chapter 4 gives
             // 42.857, shown as "43%".
-            float progress = ((float)(currentChapter - 1) / 7f) * 100f;
+            float progress = ((currentChapter - 1) / 7f) * 100f;
             if (currentChapter == 8) progress = 100f;
 
             if (progressText != null)
@@ -258,7 +258,7 @@ namespace DiabetesGame
                 data.flashcardsCompleted = flashcardCompletedCount;
                 // Uses the same formula as UpdateGlobalUI, so the saved progress matches the
                 // displayed progress.
-                data.progress = ((float)(currentChapter - 1) / 7f) * 100f;
+                data.progress = ((currentChapter - 1) / 7f) * 100f;
                 data.reflectionText = reflectionAnswer;
 
                 // Every setter calls this, so each state change is written out immediately.
