@@ -23,8 +23,6 @@ public class StudentActivityCardUI : MonoBehaviour
         effectText.text =
             $"-{data.calorieBurn} kcal | -{data.timeCost} menit";
         descriptionText.text = data.description;
-
-        effectText.text = $"-{data.calorieBurn} kcal | -{data.timeCost} menit";
     }
 
     /// <summary>

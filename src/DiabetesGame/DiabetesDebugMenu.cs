@@ -76,8 +76,7 @@ namespace DiabetesGame
 
             if (debugPanel != null)
             {
-                bool state = !debugPanel.activeSelf;
-                debugPanel.SetActive(state);
+                debugPanel.SetActive(!debugPanel.activeSelf);
             }
         }
 

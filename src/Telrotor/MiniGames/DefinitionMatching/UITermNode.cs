@@ -47,9 +47,6 @@ namespace Telrotor.MiniGames.DefinitionMatching
             activeLine.SetColorState(0);
             activeLine.gameObject.SetActive(true);
 
-            // Anchor the starting point of the line at the connection anchor
-            Vector2 localPointInContainer = controller.GetLocalPointInLineContainer(connectionAnchor.position, eventData.pressEventCamera);
-            
             // Set starting coordinates by calling update with current mouse position
             UpdateLineEnd(eventData.position, eventData.pressEventCamera);
         }
@@ -133,9 +130,6 @@ namespace Telrotor.MiniGames.DefinitionMatching
 
         private IEnumerator ShakeRoutine()
         {
-            // Despite its name this holds a rotation; the node ends at zero rotation rather than
-            // at this stored value.
-            Vector3 origLocalPos = transform.localEulerAngles;
             float elapsed = 0f;
             float duration = 0.3f;
             float magnitude = 5f;
