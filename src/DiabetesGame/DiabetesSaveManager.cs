@@ -1,5 +1,4 @@
 using UnityEngine;
-using DiabetesGame;
 
 namespace DiabetesGame
 {

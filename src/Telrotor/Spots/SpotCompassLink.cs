@@ -1,6 +1,5 @@
 using UnityEngine;
 using CompassNavigatorPro;
-using Telrotor.Spots;
 
 namespace Telrotor.Spots
 {
