@@ -24,15 +24,14 @@ public class SwipeMenu : MonoBehaviour
         {
             posisi++;
             scroll_pos = pos[posisi];
-        };
+        }
     }
     public void prev()
     {
-        if (posisi > 0){
-            {
-                posisi--;
-                scroll_pos = pos[posisi];
-            };
+        if (posisi > 0)
+        {
+            posisi--;
+            scroll_pos = pos[posisi];
         }
     }
     void Update()
