@@ -34,8 +34,8 @@ public class NotificationManager : MonoBehaviour
             // GameObject.
             canvas.renderMode = RenderMode.ScreenSpaceOverlay; // Render mode = 0
             canvas.overrideSorting = true;
-            // 32767 is the largest value sortingOrder accepts.
-            canvas.sortingOrder = 32767; // El mayor valor posible para forzar que esté encima
+            // short.MaxValue (32767) is the largest value sortingOrder accepts.
+            canvas.sortingOrder = short.MaxValue; // El mayor valor posible para forzar que esté encima
             
             // Aseguramos que tenga un GraphicRaycaster
             if (GetComponent<UnityEngine.UI.GraphicRaycaster>() == null)
