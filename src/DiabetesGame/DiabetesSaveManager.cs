@@ -12,7 +12,7 @@ namespace DiabetesGame
         public int currentChapter = 1;
         public int money = 500000; // Starting money
         public int quizCorrectAnswers = 0;
-        public int flashcardsCompleted = 0; // How many of the 3 flashcards read
+        public int flashcardsCompleted = 0; // How many of the 12 flashcards read
         public string reflectionText = "";
         public float progress = 0f;
         public bool isGameOver = false;
